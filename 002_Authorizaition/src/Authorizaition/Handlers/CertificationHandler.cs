@@ -1,0 +1,33 @@
+using Authorization.Requirements;
+using Microsoft.AspNetCore.Authorization;
+using System;
+using System.Threading.Tasks;
+
+namespace Authorizaition.Handlers
+{
+    public class CertificationHandler : AuthorizationHandler<CertificationRequirement>
+    {
+        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, CertificationRequirement requirement)
+        {
+            // Issuer match is an exact, case-sensitive string comparison, so a claim from any
+            // other issuer is ignored.
+            if (!context.User.HasClaim(c => c.Type == requirement.CertificationName 
+                                  && c.Issuer == "https://AuthorizationHub.com"))
+            {
+                // Returning without Succeed leaves the requirement unmet, so the policy fails.
+                return Task.CompletedTask;
+            }
+
+            // Only the first matching claim is read. A value that is not a date throws
+            // FormatException instead of failing quietly.
+            var dateOfBirth = Convert.ToDateTime(context.User.FindFirst(c => c.Type == requirement.CertificationName
+                                                                        && c.Issuer == "https://AuthorizationHub.com").Value);
+            // Passes only while the claim's date is strictly later than now.
+            if (dateOfBirth > DateTime.UtcNow)
+            {
+                context.Succeed(requirement);
+            }
+            return Task.CompletedTask;
+        }
+    }
+}
