@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Authorization;
 
 namespace CustomPolicy.Authorizaition
 {
-    public static class CustomPolicies
+    public static partial class CustomPolicies
     {
         /// <summary>
         /// This string is also the claim type the certification handler looks for.

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace CustomPolicy.Authorizaition
 {
-    public static class CustomPolicies
+    public static partial class CustomPolicies
     {
         public static AuthorizationPolicy EnterServerRoomPolicy()
         {
