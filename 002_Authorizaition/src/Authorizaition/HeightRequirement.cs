@@ -26,7 +26,7 @@ namespace Authorizaition
         {
             // Requires a Height claim from the trusted issuer, and the issuer must match exactly.
             if (!context.User.HasClaim(c => c.Type == "Height"
-                                           && c.Issuer == "https://AuthorizationHub.com"))
+                                           && c.Issuer == "https://issuer.example"))
             {
                 return Task.CompletedTask;
             }
@@ -34,7 +34,7 @@ namespace Authorizaition
             // A value that is not an integer throws FormatException. Only the first matching claim
             // counts.
             var height = Convert.ToInt32(context.User.FindFirst(c => c.Type == "Height"
-                                                                && c.Issuer == "https://AuthorizationHub.com").Value);
+                                                                && c.Issuer == "https://issuer.example").Value);
             // Strict bounds. With min 12 and max 120, a height of 12 or 120 fails.
             if (height > _min && height < _max)
             {

@@ -12,7 +12,7 @@ namespace Authorizaition.Handlers
             // Issuer match is an exact, case-sensitive string comparison, so a claim from any
             // other issuer is ignored.
             if (!context.User.HasClaim(c => c.Type == requirement.CertificationName 
-                                  && c.Issuer == "https://AuthorizationHub.com"))
+                                  && c.Issuer == "https://issuer.example"))
             {
                 // Returning without Succeed leaves the requirement unmet, so the policy fails.
                 return Task.CompletedTask;
@@ -21,7 +21,7 @@ namespace Authorizaition.Handlers
             // Only the first matching claim is read. A value that is not a date throws
             // FormatException instead of failing quietly.
             var dateOfBirth = Convert.ToDateTime(context.User.FindFirst(c => c.Type == requirement.CertificationName
-                                                                        && c.Issuer == "https://AuthorizationHub.com").Value);
+                                                                        && c.Issuer == "https://issuer.example").Value);
             // Passes only while the claim's date is strictly later than now.
             if (dateOfBirth > DateTime.UtcNow)
             {
