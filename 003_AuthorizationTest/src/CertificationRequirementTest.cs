@@ -1,4 +1,5 @@
 using Authorization.Requirements;
+using Authorizaition.Handlers;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using System;
@@ -40,6 +41,7 @@ namespace Authorization.Test
             var authService = BuildAuthorizationService(services =>
             {
                 services.AddTransient<IAuthorizationRequirement, CertificationRequirement>();
+                services.AddTransient<IAuthorizationHandler, CertificationHandler>();
                 services.AddAuthorization(options =>
                 {
                     // The policy holds its own requirement instance naming the claim type to
@@ -67,6 +69,7 @@ namespace Authorization.Test
             var authService = BuildAuthorizationService(services =>
             {
                 services.AddTransient<IAuthorizationRequirement, CertificationRequirement>();
+                services.AddTransient<IAuthorizationHandler, CertificationHandler>();
                 services.AddAuthorization(options =>
                 {
                     options.AddPolicy("Custom", policy => policy.Requirements.Add(new CertificationRequirement("NetworkingCert")));
