@@ -85,6 +85,10 @@ namespace Authorization.Test
             // Assert
 
             Assert.True(result.Succeeded);
+
+            // A certificate that expired one day ago no longer counts.
+            var expired = new ClaimsPrincipal(new ClaimsIdentity(new Claim[] { new Claim("NetworkingCert", DateTime.UtcNow.AddDays(-1).ToString(), "DateTime", "https://issuer.example") }, "Custom"));
+            Assert.False((await authService.AuthorizeAsync(expired, "Custom")).Succeeded);
         }
 
     }

@@ -1,4 +1,5 @@
 using Authorizaition;
+using Authorizaition.Handlers;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using System;
@@ -17,10 +18,10 @@ namespace Authorization.Test
         public ServerRoomPolicyTest()
         {
 
-            // Only the policy is registered here; whatever the server room rule needs must come
-            // from the policy itself.
+            // The certification handler is registered; the height requirement handles itself.
             _authService = BuildAuthorizationService(services =>
             {
+                services.AddTransient<IAuthorizationHandler, CertificationHandler>();
                 services.AddAuthorization(options =>
                 {
                     options.AddPolicy("Custom", CustomPolicies.GetServerPolicy());
@@ -46,6 +47,14 @@ namespace Authorization.Test
             var result = await _authService.AuthorizeAsync(principal, "Custom");
 
             Assert.False(result.Succeeded);
+        }
+
+        [Fact]
+        public async Task AcceptableHeightWithValidCertPasses()
+        {
+            var result = await _authService.AuthorizeAsync(GetNewClaimsPrincipal(72), "Custom");
+
+            Assert.True(result.Succeeded);
         }
 
     }

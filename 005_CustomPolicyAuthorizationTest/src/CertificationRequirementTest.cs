@@ -42,13 +42,13 @@ namespace CustomPolicy.Authorization.Test
             });
         }
 
-        private ClaimsPrincipal GetNewClaimsPrincipal()
+        private ClaimsPrincipal GetNewClaimsPrincipal(int expiresInDays = 1)
         {
-            // The expiry is one day ahead of now in UTC, so the certificate is still valid when
-            // the test runs.
+            // The expiry is one day ahead of now in UTC by default, so the certificate is still
+            // valid when the test runs.
             var claimsIdentity = new ClaimsIdentity(new Claim[]
             {
-                new Claim(_certName, DateTime.UtcNow.AddDays(1).ToString(), "http://www.w3.org/2001/XMLSchema#dateTime", "https://issuer.example")
+                new Claim(_certName, DateTime.UtcNow.AddDays(expiresInDays).ToString(), "http://www.w3.org/2001/XMLSchema#dateTime", "https://issuer.example")
             },
             "Custom");
             var claimsPrincipal = new ClaimsPrincipal(claimsIdentity);
@@ -73,6 +73,15 @@ namespace CustomPolicy.Authorization.Test
             var authorizationResult = await _authService.AuthorizeAsync(claimsPrincipal, "Custom");
 
             Assert.True(authorizationResult.Succeeded);
+        }
+
+        [Fact]
+        public async Task ExpiredNetworkingCertFails()
+        {
+            var claimsPrincipal = GetNewClaimsPrincipal(-1);
+            var authorizationResult = await _authService.AuthorizeAsync(claimsPrincipal, "Custom");
+
+            Assert.False(authorizationResult.Succeeded);
         }
     }
 }

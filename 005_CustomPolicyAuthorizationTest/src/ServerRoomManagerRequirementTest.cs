@@ -10,10 +10,11 @@ namespace CustomPolicy.Authorization.Test
 {
     public class ServerRoomManagerRequirementTest : RequirementTestBase
     {
-        [Fact]
-        public async System.Threading.Tasks.Task UserIsAServerRoomManager()
+        private IAuthorizationService _authService;
+
+        public ServerRoomManagerRequirementTest()
         {
-            var authorizationService = BuildAuthorizationService(services =>
+            _authService = BuildAuthorizationService(services =>
             {
                 // The handler must be registered for the requirement to be evaluated; without it
                 // no handler can satisfy the requirement and the check fails.
@@ -25,21 +26,38 @@ namespace CustomPolicy.Authorization.Test
                         policy.Requirements.Add(new ServerRoomManagerRequirement()));
                 }); 
             });
+        }
 
+        private ClaimsPrincipal GetNewClaimsPrincipal(string name)
+        {
             // The identity gets an authentication type, so it counts as authenticated; the only
             // claim is the name.
-            var claimsPrincipal = 
+            return
                 new ClaimsPrincipal(new ClaimsIdentity(
                         new[] {
-                            new Claim(ClaimTypes.Name,"Sally", "string", "https://issuer.example")
+                            new Claim(ClaimTypes.Name,name, "string", "https://issuer.example")
                         }, "Custom"));
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task UserIsAServerRoomManager()
+        {
+            var claimsPrincipal = GetNewClaimsPrincipal("Sally");
             var serverRoom = new ServerRoom("S1");
             
             // The room is passed as the resource, so the handler sees both the user and "S1".
-            var result = await authorizationService.AuthorizeAsync(claimsPrincipal, serverRoom, "Custom");
+            var result = await _authService.AuthorizeAsync(claimsPrincipal, serverRoom, "Custom");
 
             Assert.True(result.Succeeded);
             
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task UserWhoIsNotAnOwnerFails()
+        {
+            var result = await _authService.AuthorizeAsync(GetNewClaimsPrincipal("Bob"), new ServerRoom("S1"), "Custom");
+
+            Assert.False(result.Succeeded);
         }
     }
 }
