@@ -30,8 +30,8 @@ namespace CustomPolicy.Authorization.Test
         }
 
         /// <summary>
-        /// The certificate claim is always one day ahead of now, so only the height decides the
-        /// outcome.
+        /// The certificate claim is always one day ahead of now, so only the height and the role
+        /// decide the outcome.
         /// </summary>
         private ClaimsPrincipal GetNewClaimsPrincipal(int height, string role = null)
         {
