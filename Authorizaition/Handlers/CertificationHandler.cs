@@ -20,10 +20,10 @@ namespace Authorizaition.Handlers
 
             // Only the first matching claim is read. A value that is not a date throws
             // FormatException instead of failing quietly.
-            var dateOfBirth = Convert.ToDateTime(context.User.FindFirst(c => c.Type == requirement.CertificationName
+            var certValidTo = Convert.ToDateTime(context.User.FindFirst(c => c.Type == requirement.CertificationName
                                                                         && c.Issuer == "https://issuer.example").Value);
             // Passes only while the claim's date is strictly later than now.
-            if (dateOfBirth > DateTime.UtcNow)
+            if (certValidTo > DateTime.UtcNow)
             {
                 context.Succeed(requirement);
             }

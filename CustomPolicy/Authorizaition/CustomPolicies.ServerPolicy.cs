@@ -17,13 +17,13 @@ namespace CustomPolicy.Authorizaition
         public static AuthorizationPolicy GetServerPolicy()
         {
             // Pass in the certifcation name to the requirement
-            var reqrmts = new IAuthorizationRequirement[] {
+            var requirements = new IAuthorizationRequirement[] {
                 new CertificationRequirement(_certificationName), new HeightRequirement(12, 120)
             };
 
             // Every requirement must succeed for the policy to pass, so the user needs both a
             // current certification and a height between the limits.
-            return new AuthorizationPolicyBuilder().AddRequirements(reqrmts).Build();
+            return new AuthorizationPolicyBuilder().AddRequirements(requirements).Build();
         }
     }
 }
