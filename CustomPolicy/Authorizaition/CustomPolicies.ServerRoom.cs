@@ -24,7 +24,7 @@ namespace CustomPolicy.Authorizaition
             
             // Height 12 and 120 themselves are rejected because HeightRequirement uses exclusive
             // bounds.
-            IAuthorizationRequirement[] requirements = { new CertificationRequirement("NetworkingCert"), new HeightRequirement(12, 120) };
+            IAuthorizationRequirement[] requirements = { new CertificationRequirement(_certificationName), new HeightRequirement(12, 120) };
             // Combine merges the role assertion into this policy, so role, certification and
             // height must all hold.
             var completePolicy = new AuthorizationPolicyBuilder()
