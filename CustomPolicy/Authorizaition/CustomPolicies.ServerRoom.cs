@@ -10,12 +10,10 @@ namespace CustomPolicy.Authorizaition
         {
             // Reuses the qualification requirements and adds the room-safety check, so the room
             // must be passed as the resource when authorizing.
-            var policy = new AuthorizationPolicyBuilder()
+            return new AuthorizationPolicyBuilder()
                 .AddRequirements(ServerRoomQualified().Requirements.ToArray())
                 .AddRequirements(new ServerRoomSafeRequirement())
                 .Build();
-
-            return policy;
         }
         public static AuthorizationPolicy ServerRoomQualified()
         {
@@ -27,11 +25,9 @@ namespace CustomPolicy.Authorizaition
             IAuthorizationRequirement[] requirements = { new CertificationRequirement(_certificationName), new HeightRequirement(12, 120) };
             // Combine merges the role assertion into this policy, so role, certification and
             // height must all hold.
-            var completePolicy = new AuthorizationPolicyBuilder()
+            return new AuthorizationPolicyBuilder()
             .AddRequirements(requirements)
             .Combine(rolePolicy).Build();
-
-            return completePolicy;
         }
     }
 }

@@ -51,8 +51,7 @@ namespace CustomPolicy.Authorization.Test
                 new Claim(_certName, DateTime.UtcNow.AddDays(expiresInDays).ToString(), "http://www.w3.org/2001/XMLSchema#dateTime", "https://issuer.example")
             },
             "Custom");
-            var claimsPrincipal = new ClaimsPrincipal(claimsIdentity);
-            return claimsPrincipal;
+            return new ClaimsPrincipal(claimsIdentity);
         }
     
         [Fact]

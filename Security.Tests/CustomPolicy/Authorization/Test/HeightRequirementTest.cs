@@ -41,8 +41,7 @@ namespace CustomPolicy.Authorization.Test
                 new Claim("Height", height.ToString(), "http://www.w3.org/2001/XMLSchema#integer32", "https://issuer.example")
             },
             "Custom");
-            var claimsPrincipal = new ClaimsPrincipal(claimsIdentity);
-            return claimsPrincipal;
+            return new ClaimsPrincipal(claimsIdentity);
         }
 
         [Fact]

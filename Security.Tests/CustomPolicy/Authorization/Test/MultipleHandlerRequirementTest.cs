@@ -42,8 +42,7 @@ namespace CustomPolicy.Authorization.Test
                 new Claim("Height", "7", "DateTime", "https://issuer.example")
             },
             "Custom");
-            var claimsPrincipal = new ClaimsPrincipal(claimsIdentity);
-            return claimsPrincipal;
+            return new ClaimsPrincipal(claimsIdentity);
         }
 
         [Fact]

@@ -17,10 +17,9 @@ namespace CustomPolicy.Authorization.Test
             // action leaves only the defaults.
             setupServices?.Invoke(services);
 
-            var serviceProvider = services.BuildServiceProvider();
             // AddAuthorization registers the default IAuthorizationService, so this lookup
             // resolves.
-            return serviceProvider.GetRequiredService<IAuthorizationService>();
+            return services.BuildServiceProvider().GetRequiredService<IAuthorizationService>();
         }
     }
 }
