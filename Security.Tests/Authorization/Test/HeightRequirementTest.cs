@@ -37,7 +37,7 @@ namespace Authorization.Test
         {
             // Every principal carries only a height claim, so the outcome depends on the height
             // alone.
-            return new ClaimsPrincipal(new ClaimsIdentity(new Claim[] { new Claim("Height", height.ToString(), "DateTime", "https://issuer.example") }, "Custom"));
+            return new ClaimsPrincipal(new ClaimsIdentity(new Claim[] { new Claim("Height", height.ToString(), "Int32", "https://issuer.example") }, "Custom"));
         }
 
         [Fact]

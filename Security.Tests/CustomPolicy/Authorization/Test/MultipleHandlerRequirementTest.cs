@@ -39,7 +39,7 @@ namespace CustomPolicy.Authorization.Test
             // The claim's contents are not what this test checks.
             var claimsIdentity = new ClaimsIdentity(new Claim[] 
             {
-                new Claim("Height", "7", "DateTime", "https://issuer.example")
+                new Claim("Height", "7", "Int32", "https://issuer.example")
             },
             "Custom");
             return new ClaimsPrincipal(claimsIdentity);
